@@ -1,4 +1,4 @@
-using LumiSoft.Net.Log;
+using System.Configuration;
 using NAudio.Wave;
 using System;
 using System.Net.Http;
@@ -72,10 +72,10 @@ namespace eConnect
             public event EventHandler EventHandlerIsUp;
             private int EventCheckServer = 0;
             private readonly string RouteUrl = "/api/Elife/IsUp";
-            public readonly string BaseUrl1 = "https://appapi.backend.example";
-            public readonly string BaseUrl2 = "https://appapi.backend-uk.example";
-            public readonly string BaseUrl3 = "https://appapi2.backend.example"; 
-            public readonly string BaseUrl4 = "https://appapi2.backend-uk.example";
+            public readonly string BaseUrl1 = ConfigurationManager.AppSettings["BaseUrl1"];
+            public readonly string BaseUrl2 = ConfigurationManager.AppSettings["BaseUrl2"];
+            public readonly string BaseUrl3 = ConfigurationManager.AppSettings["BaseUrl3"];
+            public readonly string BaseUrl4 = ConfigurationManager.AppSettings["BaseUrl4"];
 
             public async Task CheckBaseUrl(string BaseUrl)
             {

@@ -462,7 +462,7 @@ namespace eConnect
             Setting[1].p2 = Setting[1].p1;
             Setting[1].p1 = Setting[1].p0;
             Setting[1].p0 = Data;
-            Setting[1].q0 = Setting[1].a * (Setting[1].p0 + 2.0 * Setting[1].p1 + Setting[1].p2) - Setting[1].b1 * Setting[1].q1 - Setting[1].b2 * Setting[1].q2;
+            Setting[1].q0 = Setting[1].a * (Setting[1].p0 - 2.0 * Setting[1].p1 + Setting[1].p2) - Setting[1].b1 * Setting[1].q1 - Setting[1].b2 * Setting[1].q2;
             Setting[1].q2 = Setting[1].q1;
             Setting[1].q1 = Setting[1].q0;
             Data = Setting[1].q0;
@@ -696,8 +696,8 @@ namespace eConnect
         /// </summary>
         public Filter(double HPFfreq, double LPFfreq, double ACfilter)//Banspass Filter
         {
-            int n = 1;
-            npoles = 1;
+            int n = 0;
+            npoles = 2;
             int i;
             // Clearing the scalar state of the first six sections lets FastAllFilter start from
             // rest.

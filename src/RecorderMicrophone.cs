@@ -9,7 +9,6 @@ using System.Threading;
 using Timer = System.Threading.Timer;
 
 using AudioProcessingModuleCs.Media.Dsp.WebRtc;
-using Filter = AudioProcessingModuleCs.Media.Dsp.Filter;
 namespace eConnect
 {
     /// <summary>
