@@ -83,15 +83,14 @@ namespace eConnect
                 using (HttpClient client = new HttpClient())
                 {
                     HttpResponseMessage response = await client.GetAsync(BaseUrl + RouteUrl);
-                    // EventCheckServer acts as a first-winner flag: once one URL gets a success
-                    // status, later successes are ignored even before their body is read.
+                    // EventCheckServer acts as a first-winner flag: once one URL has answered
+                    // "true", later successes are ignored even before their body is read.
                     if (response.IsSuccessStatusCode && EventCheckServer == 0)
                     {
-                        EventCheckServer = 1;
                         string responseString = await response.Content.ReadAsStringAsync();
                         // The body must be exactly "true", with no trimming or case folding, for
                         // the URL to count as up.
-                        if (responseString == "true" && EventHandlerIsUp != null)
+                        if (responseString == "true" && EventHandlerIsUp != null && Interlocked.Exchange(ref EventCheckServer, 1) == 0)
                         {
                             DateTime DateTime2 = DateTime.Now;
 

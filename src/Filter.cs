@@ -105,7 +105,7 @@ namespace eConnect
             }
             else if (FilterMode == "NotchFilter")
             {
-                Mode = 3;
+                Mode = 5;
             }
             else
             {
@@ -164,7 +164,7 @@ namespace eConnect
             }
             else
             {
-                if (Mode == 3)
+                if (Mode == 5)
                 {
                     // B = 0.9802 is the pole radius and sets the notch width. A puts gain 1 at DC,
                     // and the zeros land on the unit circle at f3db. An f3db of 0 makes the
@@ -413,6 +413,8 @@ namespace eConnect
                 DataOut = Input - Sum / wt;
 
             }
+            if (Mode == 5)
+                DataOut = NotchFiltering(Input);
             if (Mode == 2)
             {
                 // Empty slots count as zero, so a first input of 10 yields 1 until ten samples
@@ -760,7 +762,7 @@ namespace eConnect
                 D = 0.0066;
                 B = 1 - 3 * D;
                 A = (1 + B * B - 2 * B * Math.Cos(2 * Math.PI * ACfilter * 3)) / (2 - 2 * Math.Cos(2 * Math.PI * ACfilter * 3));
-                i = 3;
+                i = 4;
                 Setting[i].a = A;
                 Setting[i].a1 = -2.0 * A * Math.Cos(2 * Math.PI * ACfilter * 3);
                 Setting[i].a2 = A;
@@ -771,7 +773,7 @@ namespace eConnect
                 D = 0.0066;
                 B = 1 - 3 * D;
                 A = (1 + B * B - 2 * B * Math.Cos(2 * Math.PI * ACfilter * 4)) / (2 - 2 * Math.Cos(2 * Math.PI * ACfilter * 4));
-                i = 3;
+                i = 5;
                 Setting[i].a = A;
                 Setting[i].a1 = -2.0 * A * Math.Cos(2 * Math.PI * ACfilter * 4);
                 Setting[i].a2 = A;

@@ -45,6 +45,9 @@ namespace eConnect
         public void Start()
         {
 
+            // The stopped handler disposes the capture device, so a restart opens a new one.
+            if (waveSource == null)
+                waveSource = new WaveIn() { WaveFormat = new WaveFormat(sampleRate, 16, 1) };
             waveSource.DataAvailable += new EventHandler<WaveInEventArgs>(waveSource_DataAvailable);
             waveSource.RecordingStopped += new EventHandler<StoppedEventArgs>(waveSource_RecordingStopped);
             waveSource.StartRecording();
@@ -77,7 +80,7 @@ namespace eConnect
                 // from this buffer reaches the FIFO.
                 do
                 {
-                    Int16[] outBuffer = new Int16[e.Buffer.Length];
+                    Int16[] outBuffer = new Int16[e.Buffer.Length / 2];
                     if (WebRtcFilter.Read(outBuffer, out OutBufferHaveData))
                     {
                         byte[] v = ShortArrayToByteArray(outBuffer);

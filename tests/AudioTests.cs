@@ -11,7 +11,7 @@ namespace eConnect.Tests
     public class AudioTests
     {
         [Fact]
-        public void RecorderSendsTheRecordingAfterItsFirstElevenBuffersIn320ByteChunks()
+        public void RecorderSendsTheRecordingAfterItsFirstElevenBuffersIn320ByteChunksAndRestarts()
         {
             short[] recording = Enumerable.Range(0, 24000).Select(i => (short)(i * 7)).ToArray();
             TestKit.SetMicrophone(recording);
@@ -33,6 +33,12 @@ namespace eConnect.Tests
             Assert.True(enough);
             Assert.All(chunks, chunk => Assert.Equal(320, chunk.Length));
             Assert.Equal(expected, chunks.SelectMany(chunk => chunk).Take(expected.Length));
+
+            int sent = chunks.Count;
+            recorder.Start();
+            bool restarted = SpinWait.SpinUntil(() => { lock (chunks) return chunks.Count > sent; }, 5000);
+            recorder.Stop();
+            Assert.True(restarted);
         }
 
         [Fact]

@@ -35,19 +35,17 @@ namespace eConnect.Tests
         {
             const string url = "http://127.0.0.1:51805";
             int raised = 0;
-            CheckServer.IsUp capitalised = new CheckServer.IsUp();
-            CheckServer.IsUp twice = new CheckServer.IsUp();
-            capitalised.EventHandlerIsUp += (object sender, EventArgs e) => raised++;
-            twice.EventHandlerIsUp += (object sender, EventArgs e) => raised++;
+            CheckServer.IsUp isUp = new CheckServer.IsUp();
+            isUp.EventHandlerIsUp += (object sender, EventArgs e) => raised++;
 
             using (TestKit.Serve(url, "True"))
-                await capitalised.CheckBaseUrl(url);
+                await isUp.CheckBaseUrl(url);
             Assert.Equal(0, raised);
 
             using (TestKit.Serve(url, "true"))
             {
-                await twice.CheckBaseUrl(url);
-                await twice.CheckBaseUrl(url);
+                await isUp.CheckBaseUrl(url);
+                await isUp.CheckBaseUrl(url);
             }
             Assert.Equal(1, raised);
         }

@@ -54,6 +54,8 @@ namespace eConnect.Tests
             double[] tone = Sine(0.05, 2000);
             notch.FastNotchFilter(ref tone, 0, tone.Length);
             Assert.InRange(Peak(tone), 0, 1);
+            Filter online = new Filter(0.05, 0, "NotchFilter", 0);
+            Assert.InRange(Peak(Sine(0.05, 2000).Select(online.OnLineFilter).ToArray()), 0, 1);
             double[] dc = Enumerable.Repeat(1.0, 2000).ToArray();
             notch.FastNotchFilter(ref dc, 0, dc.Length);
             Assert.Equal(1, dc.Last(), 6);
