@@ -1,7 +1,6 @@
 using NAudio.Wave;
 using NAudio.Wave.SampleProviders;
 using System;
-using AudioProcessingModuleCs.Media.Dsp;
 using AudioProcessingModuleCs.Media.Dsp.WebRtc;
 
 namespace eConnect
@@ -65,8 +64,6 @@ namespace eConnect
         public int Read(float[] buffer, int offset, int sampleCount)
         {
 
-            int sampleRate = WaveFormat.SampleRate;
-
             // Calculate the scaling factor based on the desired increase in volume
             float scalingFactor = 1.2f;
 
@@ -81,23 +78,23 @@ namespace eConnect
                 if (q >= frame_size - 1)   // check every 10ms
                 {
                     q = 0;
-                    ((EchoCancelFilter)webRtcFilter).RegisterFramePlayed(data_q);
+                    webRtcFilter.RegisterFramePlayed(data_q);
 
                 }
 
                 // Equal read and write pointers mean the FIFO is empty.
                 if ((fifo.wPointer != fifo.rPointer))   // read voice if voice item in the FIFO.
                 {
-                    byte[] tButer = new byte[2];
-                    tButer[0] = fifo.readByte();
-                    tButer[1] = fifo.readByte();
-                    data_q[q] = tButer[0];
-                    data_q[q + 1] = tButer[1];
+                    byte[] sampleBytes = new byte[2];
+                    sampleBytes[0] = fifo.readByte();
+                    sampleBytes[1] = fifo.readByte();
+                    data_q[q] = sampleBytes[0];
+                    data_q[q + 1] = sampleBytes[1];
                     q += 2;
                     NoiseCounter++;
                     inputCounter++;
                     // Convert the input bytes to a 16-bit sample
-                    short sample = BitConverter.ToInt16(tButer, 0);
+                    short sample = BitConverter.ToInt16(sampleBytes, 0);
 
                     // Apply noise thresholding
 
