@@ -79,7 +79,7 @@ namespace eConnect
 
             public async Task CheckBaseUrl(string BaseUrl)
             {
-                DateTime DateTime1 = DateTime.Now;
+                DateTime StartTime = DateTime.Now;
                 using (HttpClient client = new HttpClient())
                 {
                     HttpResponseMessage response = await client.GetAsync(BaseUrl + RouteUrl);
@@ -92,13 +92,13 @@ namespace eConnect
                         // the URL to count as up.
                         if (responseString == "true" && EventHandlerIsUp != null && Interlocked.Exchange(ref EventCheckServer, 1) == 0)
                         {
-                            DateTime DateTime2 = DateTime.Now;
+                            DateTime EndTime = DateTime.Now;
 
                             ResponseEvent e1 = new ResponseEvent();
                             e1.Url = BaseUrl;
                             // TimeSpan text covering the request and body read, e.g. a 250 ms
                             // round trip gives "00:00:00.2500000".
-                            e1.Time = (DateTime2 - DateTime1).ToString();
+                            e1.Time = (EndTime - StartTime).ToString();
 
                             EventHandlerIsUp(this, e1);
                         }
